@@ -53,12 +53,12 @@ namespace Dortenex.M.Sdk.Fluent.Models
         {
             // Matching ignores case, and only the first match is removed even if several share the
             // name.
-            var mbrDef = Object.MemberDefinitions.FirstOrDefault(md => md.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
+            var memberDefinition = Object.MemberDefinitions.FirstOrDefault(md => md.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
 
             // An unknown name is a no-op, keeping the chain going.
-            if (null != mbrDef)
+            if (null != memberDefinition)
             {
-                Object.MemberDefinitions.Remove(mbrDef);
+                Object.MemberDefinitions.Remove(memberDefinition);
             }
 
             return this;

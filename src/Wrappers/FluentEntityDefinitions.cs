@@ -28,31 +28,31 @@ namespace Dortenex.M.Sdk.Fluent.Wrappers
         {
             SdkGuard.NotNullOrWhiteSpace(nameof(name), name);
 
-            var entity = AsyncUtil.RunSync(() => _entityDefinitionsClient.GetAsync(name));
+            var definition = AsyncUtil.RunSync(() => _entityDefinitionsClient.GetAsync(name));
 
             // A missing definition comes back as null rather than an empty wrapper, so callers
             // must check before chaining.
-            return entity == null ? null : new FluentEntityDefinition(entity, _entityDefinitionsClient);
+            return definition == null ? null : new FluentEntityDefinition(definition, _entityDefinitionsClient);
         }
 
         public FluentEntityDefinition Get(long id)
         {
             SdkGuard.ValidId(nameof(id), id);
 
-            var entity = AsyncUtil.RunSync(() => _entityDefinitionsClient.GetAsync(id));
+            var definition = AsyncUtil.RunSync(() => _entityDefinitionsClient.GetAsync(id));
 
-            return entity == null ? null : new FluentEntityDefinition(entity, _entityDefinitionsClient);
+            return definition == null ? null : new FluentEntityDefinition(definition, _entityDefinitionsClient);
         }
 
         public IEnumerable<FluentEntityDefinition> GetMany(IEnumerable<string> names)
         {
             // Materializes the names once so the guard and the client call walk the same sequence;
             // a lazy query would otherwise be enumerated twice.
-            var enumerable = names as string[] ?? names.ToArray();
+            var namesArray = names as string[] ?? names.ToArray();
 
-            SdkGuard.NotNullOrWhiteSpaceEach(nameof(names), enumerable);
+            SdkGuard.NotNullOrWhiteSpaceEach(nameof(names), namesArray);
 
-            IList<IEntityDefinition> definitions = AsyncUtil.RunSync(() => _entityDefinitionsClient.GetManyAsync(enumerable));
+            IList<IEntityDefinition> definitions = AsyncUtil.RunSync(() => _entityDefinitionsClient.GetManyAsync(namesArray));
 
             // A null result from the client becomes an empty sequence, so callers can enumerate
             // without a null check.
@@ -63,11 +63,11 @@ namespace Dortenex.M.Sdk.Fluent.Wrappers
         {
             // Same single materialization as the name overload, so validation and lookup see
             // identical ids.
-            var enumerable = ids as long[] ?? ids.ToArray();
+            var idsArray = ids as long[] ?? ids.ToArray();
 
-            SdkGuard.ValidIds(nameof(ids), enumerable);
+            SdkGuard.ValidIds(nameof(ids), idsArray);
 
-            IList<IEntityDefinition> definitions = AsyncUtil.RunSync(() => _entityDefinitionsClient.GetManyAsync(enumerable));
+            IList<IEntityDefinition> definitions = AsyncUtil.RunSync(() => _entityDefinitionsClient.GetManyAsync(idsArray));
 
             return definitions?.Select(ed => new FluentEntityDefinition(ed, _entityDefinitionsClient)) ?? Enumerable.Empty<FluentEntityDefinition>();
         }
@@ -80,12 +80,12 @@ namespace Dortenex.M.Sdk.Fluent.Wrappers
         {
             SdkGuard.NotNull(nameof(name), name);
 
-            var entity = new EntityDefinition
+            var definition = new EntityDefinition
             {
                 Name = name
             };
 
-            return new FluentEntityDefinition(entity, _entityDefinitionsClient);
+            return new FluentEntityDefinition(definition, _entityDefinitionsClient);
         }
     }
 }
