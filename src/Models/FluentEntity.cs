@@ -15,11 +15,11 @@ namespace Dortenex.M.Sdk.Fluent.Models
     /// </summary>
     public class FluentEntity
     {
+        private readonly IEntitiesClient _entities;
         /// <summary>
         /// The load configuration may be null; it is passed as it is to every GetAsync made by Save
         /// and Reload.
         /// </summary>
-        private readonly IEntitiesClient _entities;
         private readonly IEntityLoadConfiguration _entityLoadConfiguration;
 
         /// <summary>
